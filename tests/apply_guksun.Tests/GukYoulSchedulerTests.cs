@@ -126,6 +126,21 @@ INSERT INTO year_table VALUES (1,'월','1','국','1'), (2,'월','2','국','1'), 
             Assert.Equal("1,d1,듣말쓰,1,2 2,e1,읽기,1,1 3,d2,듣말쓰,2,2", Curriculum("sj2.mdb"));
         }
 
+        // 수 1 has no guksun row and 화 2 an empty one: the run goes on, and those slots stay 국 unless the curriculum needs more.
+        [Theory]
+        [InlineData(null, "듣 듣 읽 읽 읽 수 | 읽 듣 듣 국 국 수")]
+        [InlineData("1", "듣 듣 읽 읽 읽 수 | 국 국 국 국 국 수")]
+        [InlineData("2", "국 국 국 국 국 수 | 읽 듣 듣 국 국 수")]
+        public void Apply_leaves_slots_without_an_area(string hakgi, string subjects)
+        {
+            Exec("year_table.mdb", "DELETE FROM guksun WHERE aday = '수'; UPDATE guksun SET ayoung = '', ayoung2 = '' WHERE aday = '화' AND achasi = '2';");
+
+            if (hakgi == null) new GukYoulScheduler().guk_youl_apply();
+            else new GukYoulScheduler().guk_youl_apply_hakgi("3", hakgi);
+
+            Assert.Equal(subjects, Subjects("ano < 7") + " | " + Subjects("ano >= 7"));
+        }
+
         [Theory]
         [InlineData("[subjindo]\r\nguksun=0\r\n")]
         [InlineData("[other]\r\nguksun=3\r\n")]

@@ -73,6 +73,7 @@ namespace dravalio.schoolmaster.apply_guksun
             while (trd.Read())
             {
                 ii_up.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
+                if (string.IsNullOrEmpty(up_ss)) continue;
                 tcmd = new OleDbCommand("update year_table set asubj = ? where ano = " + trd[0].ToString(), tconn);
                 tcmd.Parameters.AddWithValue("?", up_ss[0].ToString());
                 tcmd.ExecuteNonQuery();
@@ -246,6 +247,7 @@ namespace dravalio.schoolmaster.apply_guksun
             while (trd.Read())
             {
                 ii_up.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
+                if (string.IsNullOrEmpty(up_ss)) continue;
                 tcmd = new OleDbCommand("update year_table set asubj = ? where ano = " + trd[0].ToString(), tconn);
                 tcmd.Parameters.AddWithValue("?", up_ss[0].ToString());
                 tcmd.ExecuteNonQuery();
@@ -574,6 +576,7 @@ namespace dravalio.schoolmaster.apply_guksun
             while (trd.Read())
             {
                 ii_up.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
+                if (string.IsNullOrEmpty(up_ss)) continue;
                 tcmd = new OleDbCommand("update year_table set asubj = ? where ano = " + trd[0].ToString(), tconn);
                 tcmd.Parameters.AddWithValue("?", up_ss[0].ToString());
                 tcmd.ExecuteNonQuery();
@@ -768,6 +771,7 @@ namespace dravalio.schoolmaster.apply_guksun
             while (trd.Read())
             {
                 ch2.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
+                if (string.IsNullOrEmpty(up_ss)) continue;
                 tcmd = new OleDbCommand("update year_table set asubj = ? where ano = " + trd[0].ToString(), tconn);
                 tcmd.Parameters.AddWithValue("?", up_ss[0].ToString());
                 tcmd.ExecuteNonQuery();
