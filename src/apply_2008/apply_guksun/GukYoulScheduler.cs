@@ -44,7 +44,6 @@ namespace dravalio.schoolmaster.apply_guksun
             int p_sno = 0;
             List<int> d_sno_d = new List<int>(50);
             Dictionary<int, int> d_sno_v = new Dictionary<int, int>(50);
-            string[] guk_youl1 = guky;
 
 
             Dictionary<string, string> ii_up = new Dictionary<string, string>(50);  //값 대치 변수 선언
@@ -117,9 +116,9 @@ namespace dravalio.schoolmaster.apply_guksun
             int d_limited = 0;
             int d_sno = 0;
 
-            for (int i = 0; i < guk_youl1.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
-                tcmd = new OleDbCommand("Select count(sno) From 국 Where ayoung = '" + guk_youl1[i] + "'", gconn);
+                tcmd = new OleDbCommand("Select count(sno) From 국 Where ayoung = '" + guky[i] + "'", gconn);
                 limited[i] = (int)tcmd.ExecuteScalar();
                 d_limited = datan_3[i].Count - limited[i];
 
@@ -136,7 +135,7 @@ namespace dravalio.schoolmaster.apply_guksun
             }
 
             d_sno_d.Sort();
-            for (int i = 0; i < guk_youl1.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
                 d_limited = limited[i] - datan_3[i].Count;
                 if (d_limited > 0)
@@ -165,7 +164,7 @@ namespace dravalio.schoolmaster.apply_guksun
                     d_sno_v.TryGetValue(d_sno_d[i], out d_sno);
                     datan_3[d_sno].Add(d_sno_d[i]);
                     sum += 1;
-                    tcmd = new OleDbCommand("insert into 국 (sno, sdan, ssub, ayoung) values(" + sum + ", '심화-보충', '담임재량시간', '" + guk_youl1[d_sno] + "')", gconn);
+                    tcmd = new OleDbCommand("insert into 국 (sno, sdan, ssub, ayoung) values(" + sum + ", '심화-보충', '담임재량시간', '" + guky[d_sno] + "')", gconn);
                     tcmd.ExecuteNonQuery();
                 }
             }
@@ -181,10 +180,10 @@ namespace dravalio.schoolmaster.apply_guksun
             }
             trd.Close();
 
-            for (int i = 0; i < guk_youl1.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
                 datan_3[i].Sort();
-                tcmd = new OleDbCommand("Select sno From 국 where ayoung = '" + guk_youl1[i] + "' order by sno", gconn);
+                tcmd = new OleDbCommand("Select sno From 국 where ayoung = '" + guky[i] + "' order by sno", gconn);
                 trd = tcmd.ExecuteReader();
                 d_limited = 0;
                 while (trd.Read())
@@ -292,9 +291,9 @@ namespace dravalio.schoolmaster.apply_guksun
             d_limited = 0;
             d_sno = 0;
 
-            for (int i = 0; i < guk_youl1.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
-                tcmd = new OleDbCommand("Select count(sno) From 국 Where ayoung = '" + guk_youl1[i] + "'", hconn);
+                tcmd = new OleDbCommand("Select count(sno) From 국 Where ayoung = '" + guky[i] + "'", hconn);
                 limited[i] = (int)tcmd.ExecuteScalar();
                 d_limited = datan_3[i].Count - limited[i];
                 if (d_limited > 0)
@@ -310,7 +309,7 @@ namespace dravalio.schoolmaster.apply_guksun
             }
 
             d_sno_d.Sort();
-            for (int i = 0; i < guk_youl1.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
                 d_limited = limited[i] - datan_3[i].Count;
                 if (d_limited > 0)
@@ -339,7 +338,7 @@ namespace dravalio.schoolmaster.apply_guksun
                     d_sno_v.TryGetValue(d_sno_d[i], out d_sno);
                     datan_3[d_sno].Add(d_sno_d[i]);
                     sum += 1;
-                    tcmd = new OleDbCommand("insert into 국 (sno, sdan, ssub, ayoung) values(" + sum + ", '심화-보충', '담임재량시간', '" + guk_youl1[d_sno] + "')", hconn);
+                    tcmd = new OleDbCommand("insert into 국 (sno, sdan, ssub, ayoung) values(" + sum + ", '심화-보충', '담임재량시간', '" + guky[d_sno] + "')", hconn);
                     tcmd.ExecuteNonQuery();
                 }
             }
@@ -356,10 +355,10 @@ namespace dravalio.schoolmaster.apply_guksun
             trd.Close();
 
 
-            for (int i = 0; i < guk_youl1.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
                 datan_3[i].Sort();
-                tcmd = new OleDbCommand("Select sno From 국 where ayoung = '" + guk_youl1[i] + "' order by sno", hconn);
+                tcmd = new OleDbCommand("Select sno From 국 where ayoung = '" + guky[i] + "' order by sno", hconn);
                 trd = tcmd.ExecuteReader();
                 d_limited = 0;
                 while (trd.Read())
@@ -547,7 +546,6 @@ namespace dravalio.schoolmaster.apply_guksun
             int p_sno = 0;
             List<int> d_sno_d = new List<int>(50);
             Dictionary<int, int> d_sno_v = new Dictionary<int, int>(50);
-            string[] guk_youl1 = guky;
 
 
             Dictionary<string, string> ii_up = new Dictionary<string, string>(50);
@@ -620,9 +618,9 @@ namespace dravalio.schoolmaster.apply_guksun
             int d_limited = 0;
             int d_sno = 0;
 
-            for (int i = 0; i < guk_youl1.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
-                tcmd = new OleDbCommand("Select count(sno) From 국 Where ayoung = '" + guk_youl1[i] + "'", gconn);
+                tcmd = new OleDbCommand("Select count(sno) From 국 Where ayoung = '" + guky[i] + "'", gconn);
                 limited[i] = (int)tcmd.ExecuteScalar();
                 d_limited = datan_3[i].Count - limited[i];
 
@@ -639,7 +637,7 @@ namespace dravalio.schoolmaster.apply_guksun
             }
 
             d_sno_d.Sort();
-            for (int i = 0; i < guk_youl1.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
                 d_limited = limited[i] - datan_3[i].Count;
                 if (d_limited > 0)
@@ -668,7 +666,7 @@ namespace dravalio.schoolmaster.apply_guksun
                     d_sno_v.TryGetValue(d_sno_d[i], out d_sno);
                     datan_3[d_sno].Add(d_sno_d[i]);
                     sum += 1;
-                    tcmd = new OleDbCommand("insert into 국 (sno, sdan, ssub, ayoung) values(" + sum + ", '심화-보충', '담임재량시간', '" + guk_youl1[d_sno] + "')", gconn);
+                    tcmd = new OleDbCommand("insert into 국 (sno, sdan, ssub, ayoung) values(" + sum + ", '심화-보충', '담임재량시간', '" + guky[d_sno] + "')", gconn);
                     tcmd.ExecuteNonQuery();
                 }
             }
@@ -684,10 +682,10 @@ namespace dravalio.schoolmaster.apply_guksun
             }
             trd.Close();
 
-            for (int i = 0; i < guk_youl1.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
                 datan_3[i].Sort();
-                tcmd = new OleDbCommand("Select sno From 국 where ayoung = '" + guk_youl1[i] + "' order by sno", gconn);
+                tcmd = new OleDbCommand("Select sno From 국 where ayoung = '" + guky[i] + "' order by sno", gconn);
                 trd = tcmd.ExecuteReader();
                 d_limited = 0;
                 while (trd.Read())
@@ -742,7 +740,6 @@ namespace dravalio.schoolmaster.apply_guksun
             int p_sno = 0;
             List<int> d_sno_d = new List<int>(50);
             Dictionary<int, int> d_sno_v = new Dictionary<int, int>(50);
-            string[] guk_youl2 = guky;
 
 
             Dictionary<string, string> ch2 = new Dictionary<string, string>(50);
@@ -815,9 +812,9 @@ namespace dravalio.schoolmaster.apply_guksun
             int d_limited = 0;
             int d_sno = 0;
 
-            for (int i = 0; i < guk_youl2.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
-                tcmd = new OleDbCommand("Select count(sno) From 국 Where ayoung = '" + guk_youl2[i] + "'", hconn);
+                tcmd = new OleDbCommand("Select count(sno) From 국 Where ayoung = '" + guky[i] + "'", hconn);
                 limited[i] = (int)tcmd.ExecuteScalar();
                 d_limited = datan_3[i].Count - limited[i];
 
@@ -834,7 +831,7 @@ namespace dravalio.schoolmaster.apply_guksun
             }
 
             d_sno_d.Sort();
-            for (int i = 0; i < guk_youl2.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
                 d_limited = limited[i] - datan_3[i].Count;
                 if (d_limited > 0)
@@ -863,7 +860,7 @@ namespace dravalio.schoolmaster.apply_guksun
                     d_sno_v.TryGetValue(d_sno_d[i], out d_sno);
                     datan_3[d_sno].Add(d_sno_d[i]);
                     sum += 1;
-                    tcmd = new OleDbCommand("insert into 국 (sno, sdan, ssub, ayoung) values(" + sum + ", '심화-보충', '담임재량시간', '" + guk_youl2[d_sno] + "')", hconn);
+                    tcmd = new OleDbCommand("insert into 국 (sno, sdan, ssub, ayoung) values(" + sum + ", '심화-보충', '담임재량시간', '" + guky[d_sno] + "')", hconn);
                     tcmd.ExecuteNonQuery();
                 }
             }
@@ -880,10 +877,10 @@ namespace dravalio.schoolmaster.apply_guksun
             trd.Close();
 
 
-            for (int i = 0; i < guk_youl2.Length; i++)
+            for (int i = 0; i < guky.Length; i++)
             {
                 datan_3[i].Sort();
-                tcmd = new OleDbCommand("Select sno From 국 where ayoung = '" + guk_youl2[i] + "' order by sno", hconn);
+                tcmd = new OleDbCommand("Select sno From 국 where ayoung = '" + guky[i] + "' order by sno", hconn);
                 trd = tcmd.ExecuteReader();
                 d_limited = 0;
                 while (trd.Read())
