@@ -46,7 +46,7 @@ namespace dravalio.schoolmaster.apply_guksun
             Dictionary<int, int> d_sno_v = new Dictionary<int, int>(50);
 
 
-            Dictionary<string, string> ii_up = new Dictionary<string, string>(50);  //값 대치 변수 선언
+            Dictionary<string, string> slot_ayoung = new Dictionary<string, string>(50);  //값 대치 변수 선언
             bool has_stu_modify = false;
 
             OleDbConnection tconn = new OleDbConnection(ConStr);
@@ -62,7 +62,7 @@ namespace dravalio.schoolmaster.apply_guksun
             trd = tcmd.ExecuteReader();
             while (trd.Read())
             {
-                ii_up.Add(trd[0].ToString() + "_" + trd[1].ToString(), trd[2].ToString());
+                slot_ayoung.Add(trd[0].ToString() + "_" + trd[1].ToString(), trd[2].ToString());
             }
             trd.Close();
             string up_ss = "";
@@ -71,7 +71,7 @@ namespace dravalio.schoolmaster.apply_guksun
             trd = tcmd.ExecuteReader();
             while (trd.Read())
             {
-                ii_up.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
+                slot_ayoung.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
                 if (string.IsNullOrEmpty(up_ss)) continue;
                 tcmd = new OleDbCommand("update year_table set asubj = ? where ano = " + trd[0].ToString(), tconn);
                 tcmd.Parameters.AddWithValue("?", up_ss[0].ToString());
@@ -229,14 +229,14 @@ namespace dravalio.schoolmaster.apply_guksun
             datan_3_s.Clear();
             d_sno_d.Clear();
             d_sno_v.Clear();
-            ii_up.Clear();
+            slot_ayoung.Clear();
             has_stu_modify = false;
 
             tcmd = new OleDbCommand("Select aday, achasi, ayoung2 From guksun", tconn);
             trd = tcmd.ExecuteReader();
             while (trd.Read())
             {
-                ii_up.Add(trd[0].ToString() + "_" + trd[1].ToString(), trd[2].ToString());
+                slot_ayoung.Add(trd[0].ToString() + "_" + trd[1].ToString(), trd[2].ToString());
             }
             trd.Close();
 
@@ -245,7 +245,7 @@ namespace dravalio.schoolmaster.apply_guksun
             trd = tcmd.ExecuteReader();
             while (trd.Read())
             {
-                ii_up.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
+                slot_ayoung.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
                 if (string.IsNullOrEmpty(up_ss)) continue;
                 tcmd = new OleDbCommand("update year_table set asubj = ? where ano = " + trd[0].ToString(), tconn);
                 tcmd.Parameters.AddWithValue("?", up_ss[0].ToString());
@@ -548,7 +548,7 @@ namespace dravalio.schoolmaster.apply_guksun
             Dictionary<int, int> d_sno_v = new Dictionary<int, int>(50);
 
 
-            Dictionary<string, string> ii_up = new Dictionary<string, string>(50);
+            Dictionary<string, string> slot_ayoung = new Dictionary<string, string>(50);
             bool has_stu_modify = false;
 
             OleDbConnection tconn = new OleDbConnection(ConStr);
@@ -564,7 +564,7 @@ namespace dravalio.schoolmaster.apply_guksun
             trd = tcmd.ExecuteReader();
             while (trd.Read())
             {
-                ii_up.Add(trd[0].ToString() + "_" + trd[1].ToString(), trd[2].ToString());
+                slot_ayoung.Add(trd[0].ToString() + "_" + trd[1].ToString(), trd[2].ToString());
             }
             trd.Close();
             string up_ss = "";
@@ -573,7 +573,7 @@ namespace dravalio.schoolmaster.apply_guksun
             trd = tcmd.ExecuteReader();
             while (trd.Read())
             {
-                ii_up.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
+                slot_ayoung.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
                 if (string.IsNullOrEmpty(up_ss)) continue;
                 tcmd = new OleDbCommand("update year_table set asubj = ? where ano = " + trd[0].ToString(), tconn);
                 tcmd.Parameters.AddWithValue("?", up_ss[0].ToString());
@@ -742,7 +742,7 @@ namespace dravalio.schoolmaster.apply_guksun
             Dictionary<int, int> d_sno_v = new Dictionary<int, int>(50);
 
 
-            Dictionary<string, string> ch2 = new Dictionary<string, string>(50);
+            Dictionary<string, string> slot_ayoung = new Dictionary<string, string>(50);
             bool has_stu_modify = false;
             string up_ss = "";
 
@@ -759,7 +759,7 @@ namespace dravalio.schoolmaster.apply_guksun
             trd = tcmd.ExecuteReader();
             while (trd.Read())
             {
-                ch2.Add(trd[0].ToString() + "_" + trd[1].ToString(), trd[2].ToString());
+                slot_ayoung.Add(trd[0].ToString() + "_" + trd[1].ToString(), trd[2].ToString());
             }
             trd.Close();
 
@@ -767,7 +767,7 @@ namespace dravalio.schoolmaster.apply_guksun
             trd = tcmd.ExecuteReader();
             while (trd.Read())
             {
-                ch2.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
+                slot_ayoung.TryGetValue(trd[1].ToString() + "_" + trd[2].ToString(), out up_ss);
                 if (string.IsNullOrEmpty(up_ss)) continue;
                 tcmd = new OleDbCommand("update year_table set asubj = ? where ano = " + trd[0].ToString(), tconn);
                 tcmd.Parameters.AddWithValue("?", up_ss[0].ToString());
