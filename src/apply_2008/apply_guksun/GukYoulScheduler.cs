@@ -406,8 +406,8 @@ namespace dravalio.schoolmaster.apply_guksun
             OleDbConnection gconn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=sj1.mdb");
             gconn.Open();
 
-            string ayook = "";
-            string pas = "";
+            string ayoung = "";
+            string sdan = "";
             string sno = "";
             List<string> sic = new List<string>(100);
 
@@ -420,16 +420,16 @@ namespace dravalio.schoolmaster.apply_guksun
                 OleDbDataReader red = cmd.ExecuteReader();
                 if (red.HasRows == false) break;
                 red.Read();
-                ayook = red[1].ToString();
-                pas = red[2].ToString();
+                ayoung = red[1].ToString();
+                sdan = red[2].ToString();
                 sno = red[0].ToString();
                 red.Close();
 
-                if (ayook != "" && pas != "" && pas != "심화보충" && pas != "심화-보충")
+                if (ayoung != "" && sdan != "" && sdan != "심화보충" && sdan != "심화-보충")
                 {
                     cmd = new OleDbCommand("Select sno From 국 where ayoung = ? and sdan = ?  order by sno", gconn);
-                    cmd.Parameters.AddWithValue("?", ayook);
-                    cmd.Parameters.AddWithValue("?", pas);
+                    cmd.Parameters.AddWithValue("?", ayoung);
+                    cmd.Parameters.AddWithValue("?", sdan);
                     red = cmd.ExecuteReader();
                     sic.Clear();
                     while (red.Read())
@@ -460,8 +460,8 @@ namespace dravalio.schoolmaster.apply_guksun
         {
             OleDbConnection hconn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=sj2.mdb");
             hconn.Open();
-            string ayook = "";
-            string pas = "";
+            string ayoung = "";
+            string sdan = "";
             string sno = "";
             List<string> sic = new List<string>(100);
 
@@ -474,16 +474,16 @@ namespace dravalio.schoolmaster.apply_guksun
                 OleDbDataReader red = cmd.ExecuteReader();
                 if (red.HasRows == false) break;
                 red.Read();
-                ayook = red[1].ToString();
-                pas = red[2].ToString();
+                ayoung = red[1].ToString();
+                sdan = red[2].ToString();
                 sno = red[0].ToString();
                 red.Close();
 
-                if (ayook != "" && pas != "" && pas != "심화보충" && pas != "심화-보충")
+                if (ayoung != "" && sdan != "" && sdan != "심화보충" && sdan != "심화-보충")
                 {
                     cmd = new OleDbCommand("Select sno From 국 where ayoung = ? and sdan = ?  order by sno", hconn);
-                    cmd.Parameters.AddWithValue("?", ayook);
-                    cmd.Parameters.AddWithValue("?", pas);
+                    cmd.Parameters.AddWithValue("?", ayoung);
+                    cmd.Parameters.AddWithValue("?", sdan);
                     red = cmd.ExecuteReader();
                     sic.Clear();
                     while (red.Read())
