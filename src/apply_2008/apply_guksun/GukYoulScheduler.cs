@@ -47,7 +47,7 @@ namespace dravalio.schoolmaster.apply_guksun
 
 
             Dictionary<string, string> slot_ayoung = new Dictionary<string, string>(50);  //값 대치 변수 선언
-            bool has_stu_modify = false;
+            bool has_slot_modify = false;
 
             OleDbConnection tconn = new OleDbConnection(ConStr);
             tconn.Open();
@@ -153,7 +153,7 @@ namespace dravalio.schoolmaster.apply_guksun
                             p_sno++;
                         }
                     }
-                    has_stu_modify = true;
+                    has_slot_modify = true;
                 }
             }
 
@@ -196,7 +196,7 @@ namespace dravalio.schoolmaster.apply_guksun
             }
 
 
-            if (has_stu_modify == true)
+            if (has_slot_modify == true)
             {
                 tcmd = new OleDbCommand("Select ayoung From 국 order by sno", gconn);
                 trd = tcmd.ExecuteReader();
@@ -230,7 +230,7 @@ namespace dravalio.schoolmaster.apply_guksun
             d_sno_d.Clear();
             d_sno_v.Clear();
             slot_ayoung.Clear();
-            has_stu_modify = false;
+            has_slot_modify = false;
 
             tcmd = new OleDbCommand("Select aday, achasi, ayoung2 From guksun", tconn);
             trd = tcmd.ExecuteReader();
@@ -327,7 +327,7 @@ namespace dravalio.schoolmaster.apply_guksun
                             p_sno++;
                         }
                     }
-                    has_stu_modify = true;
+                    has_slot_modify = true;
                 }
             }
 
@@ -371,7 +371,7 @@ namespace dravalio.schoolmaster.apply_guksun
             }
 
 
-            if (has_stu_modify == true)
+            if (has_slot_modify == true)
             {
                 tcmd = new OleDbCommand("Select ayoung From 국 order by sno", hconn);
                 trd = tcmd.ExecuteReader();
@@ -549,7 +549,7 @@ namespace dravalio.schoolmaster.apply_guksun
 
 
             Dictionary<string, string> slot_ayoung = new Dictionary<string, string>(50);
-            bool has_stu_modify = false;
+            bool has_slot_modify = false;
 
             OleDbConnection tconn = new OleDbConnection(ConStr);
             tconn.Open();
@@ -655,7 +655,7 @@ namespace dravalio.schoolmaster.apply_guksun
                             p_sno++;
                         }
                     }
-                    has_stu_modify = true;
+                    has_slot_modify = true;
                 }
             }
 
@@ -698,7 +698,7 @@ namespace dravalio.schoolmaster.apply_guksun
             }
 
 
-            if (has_stu_modify == true)
+            if (has_slot_modify == true)
             {
                 tcmd = new OleDbCommand("Select ayoung From 국 order by sno", gconn);
                 trd = tcmd.ExecuteReader();
@@ -743,7 +743,7 @@ namespace dravalio.schoolmaster.apply_guksun
 
 
             Dictionary<string, string> slot_ayoung = new Dictionary<string, string>(50);
-            bool has_stu_modify = false;
+            bool has_slot_modify = false;
             string up_ss = "";
 
             OleDbConnection tconn = new OleDbConnection(ConStr);
@@ -849,7 +849,7 @@ namespace dravalio.schoolmaster.apply_guksun
                             p_sno++;
                         }
                     }
-                    has_stu_modify = true;
+                    has_slot_modify = true;
                 }
             }
 
@@ -893,7 +893,7 @@ namespace dravalio.schoolmaster.apply_guksun
             }
 
 
-            if (has_stu_modify == true)
+            if (has_slot_modify == true)
             {
                 tcmd = new OleDbCommand("Select ayoung From 국 order by sno", hconn);
                 trd = tcmd.ExecuteReader();
