@@ -8,7 +8,7 @@ using inicls;
 namespace dravalio.schoolmaster.apply_guksun
 {
     //국순 프로그램
-    public class GukYoulScheduler   //클래스명
+    public class GukYoulScheduler
     {
         string ConStr = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=year_table.mdb";
         string ayear = "1";
